@@ -1,0 +1,12 @@
+namespace CSP
+{
+    enum SolverResult
+    {
+        /// <summary>
+        /// Timeout is a third outcome, apart from having or lacking a solution.
+        /// </summary>
+        HasSolution,
+        NoSolution,
+        Timeout,
+    }
+}

@@ -1,11 +1,16 @@
+using Util;
+
 namespace Threading
 {
     /// <summary>
-    /// Lets a long computation poll for cancellation and send status text.
+    /// Contract a background task uses to poll for cancellation and to report messages, status text
+    /// and percentage.
     /// </summary>
     interface ThreadSupervisor
     {
         bool CancelRequested();
         void Say(string msg);
+        void SetStatus(int pc, string status);
+        void ReportProgress(int pc);
     }
 }

@@ -1,12 +1,7 @@
 namespace LCRA.Properties {
-    /// <summary>
-    ///   Třída zdrojů se silnými typy pro vyhledávání lokalizovaných řetězců atd.
-    /// </summary>
-    // Tato třída byla automaticky vygenerována pomocí StronglyTypedResourceBuilder
-    // prostřednictvím takových nástrojů, jako je ResGen nebo Visual Studio.
-    // Chcete-li přidat nebo odebrat člena, upravte soubor .ResX a potom spusťte ResGen
-    // s možností /str nebo překompilujte projekt VS.
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+    
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class Resources {
@@ -19,9 +14,6 @@ namespace LCRA.Properties {
         internal Resources() {
         }
         
-        /// <summary>
-        ///   Vrací instanci ResourceManager v mezipaměti použitou touto třídou.
-        /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
@@ -33,10 +25,6 @@ namespace LCRA.Properties {
             }
         }
         
-        /// <summary>
-        ///   Přepíše aktuální vlastnost CurrentUICulture aktuálního vlákna pro všechna
-        ///   vyhledání prostředků pomocí této třídy silného typu.
-        /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         internal static global::System.Globalization.CultureInfo Culture {
             get {

@@ -267,15 +267,15 @@ namespace LCRA
             for (int k = 0; k < n; k++)
             {
                 int width = r.Next(maxsize - minsize) + minsize;
-                // Each row is width cells of two chars plus a two-char line break, so row length
-                // is 2 * (width + 1), assuming a CRLF newline.
+                // Each row is width cells of two chars plus a CRLF written as such, so row length
+                // is 2 * (width + 1) whatever the platform's newline.
                 StringBuilder sb = new StringBuilder(2 * width * (width + 1));
                 int[] p = Permutation(width);
                 for (int i = 0; i < width; i++)
                 {
                     for (int h = 0; h < width; h++)
                         sb.AppendFormat("{0} ", h == p[i] ? 'b' : 'a');
-                    sb.AppendLine();
+                    sb.Append("\r\n");
                 }
                 CommitExample(sb.ToString(), true);
                 //make sub-permutation or whatever for alternate picture
@@ -354,7 +354,7 @@ namespace LCRA
                 {
                     for (int i = 0; i < width; i++)
                         sb.AppendFormat("{0} ", 'a');
-                    sb.AppendLine();
+                    sb.Append("\r\n");
                 }
                 //insert number
                 for (int h = 0; h < height; h++)
@@ -406,11 +406,13 @@ namespace LCRA
             if (name.Equals("vars"))
             {
                 SetRange(value, out minw, out maxw);
+                maxw--;
                 return true;
             }
             if (name.Equals("clauses"))
             {
                 SetRange(value, out minh, out maxh);
+                maxh--;
                 return true;
             }
             return false;
@@ -420,8 +422,8 @@ namespace LCRA
         {
             for (int k = 0; k < n; k++)
             {
-                // These bounds are inclusive, unlike the size range elsewhere; SetRange already
-                // added 1 to the max, so the stored max itself is reachable.
+                // These bounds are inclusive, unlike the size range elsewhere; setParameter takes
+                // back the 1 that SetRange adds to the max, so the stored max itself is reachable.
                 int height = r.Next(maxh + 1 - minh) + minh;
                 int width = r.Next(maxw + 1 - minw) + minw;
                 int[,] clauses = new int[height, width];
@@ -645,12 +647,12 @@ namespace LCRA
                     bool b = r.Next(2) == 1;
                     sb.Append(b ? "b " : "a ");
                     sb.Append(r.Next(2) == 1 ? "b " : "a ");
-                    sb.AppendLine(b ? "b " : "a ");
+                    sb.Append(b ? "b " : "a ").Append("\r\n");
                 }
                 CommitExample(sb.ToString(), true);
                 int row = r.Next(height);
-                // Each row is three two-char cells plus a CRLF, so row r starts at index 8r,
-                // assuming a CRLF newline.
+                // Each row is three two-char cells plus a CRLF written as such, so row r starts at
+                // index 8r.
                 row *= 8;
                 // Flips only the first column, so first and last columns differ in that row.
                 sb[row] = sb[row] == 'a' ? 'b' : 'a';

@@ -70,7 +70,7 @@ namespace LCRA
                     {
                         sb.Append(pic[y, x] ? "b " : "a ");
                     }
-                    sb.AppendLine();
+                    sb.Append("\r\n");
                 }
                 this.CommitExample(sb.ToString(), true);
                 // Uses the same offset layout as the other generators: two characters per cell

@@ -45,7 +45,7 @@ namespace LCRA
                     {
                         sb.Append(original[y, x] ? "a " : "b ");
                     }
-                    sb.AppendLine();
+                    sb.Append("\r\n");
                 }
                 this.CommitExample(sb.ToString(), true);
 

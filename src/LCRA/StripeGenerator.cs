@@ -43,7 +43,7 @@ namespace LCRA
                         anom = true;
                         i++;
                     }
-                    sb.AppendLine(lines[i % 2]);
+                    sb.Append(lines[i % 2]).Append("\r\n");
                 }
                 // Without that early break the picture is still correct, so it is committed and
                 // then made wrong by flipping one cell or a block of columns.

@@ -131,8 +131,8 @@ namespace LCRA
 
             for (int i = 0; i <= maxmu; i++)
             {
-                // Example: maxmu 4 and weight 2 give grey 191. If maxmu is 0 this divides by zero.
-                int grey = 127+(i * 128/ maxmu);
+                // Example: maxmu 4 and weight 2 give grey 191; a picture of weight 0 only is grey 127.
+                int grey = 127+(i * 128/ Math.Max(1, maxmu));
                 greybrushes[i] = new SolidBrush(Color.FromArgb(grey, grey, grey));
             }
 

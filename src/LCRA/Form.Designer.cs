@@ -249,7 +249,7 @@ namespace LCRA {
             this.Text = "Picture automata: 2LCRA, CP2LCRA, 2DLCRA";
         }
 
-        private System.ComponentModel.BackgroundWorker backgroundWorker;
+        internal System.ComponentModel.BackgroundWorker backgroundWorker;
         private StatusStrip statusStrip;
         private ToolStripStatusLabel statusLabel;
         private ToolStripProgressBar progressBar;
@@ -284,11 +284,11 @@ namespace LCRA {
         private Button removeRuleButton;
         internal ComboBox typeCombo;
         internal ComboBox operationCombo;
-        private CheckBox verboseCheck;
+        internal CheckBox verboseCheck;
         private Button runButton;
         private PictureBox statePicture;
         internal TrackBar stepTrack;
-        private Label stepLabel;
+        internal Label stepLabel;
         internal ComboBox ruleGeneratorCombo;
         internal ComboBox acceptorCombo;
         internal ComboBox methodCombo;

@@ -438,7 +438,7 @@ namespace LCRA
                     {
                         // The suffix is "All" when every negative was rejected, otherwise the
                         // number rejected.
-                        string file = string.Format("inference{0}_r{1}", j, finished?"All":rejected.ToString());
+                        string file = string.Format("inference{0}_r{1}", j, rejected == negative.Count ? "All" : rejected.ToString());
                         OutputRules(file, true, rulesets[j].ruleset, rulesets[j].gamma);
                         
                         DeltaSimplifier solver = new DeltaSimplifier();

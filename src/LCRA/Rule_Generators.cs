@@ -58,7 +58,7 @@ namespace LCRA {
             }
 
             for (int i = 0; i < param; ++i) {
-                Symbol tsym = gamma.AddSymbol("_" + i);
+                Symbol tsym = gamma.AddSymbol("_" + i, 0);
                 SymbolMatch[] sm = new SymbolMatch[9];
                 // Corners always match; only the four edge neighbours and the centre are learned.
                 sm[0] = sm[2] = sm[6] = sm[8] = new AnySymbol();
@@ -110,7 +110,7 @@ namespace LCRA {
             int current = 0;
             int currentlen = -1;
             for (int i = 0; i < param; ++i) {
-                Symbol tsym = gamma.AddSymbol("_" + i);
+                Symbol tsym = gamma.AddSymbol("_" + i, 0);
                 SymbolMatch[] pattern = new SymbolMatch[9];
 
                 pattern[0] = pattern[2] = pattern[6] = pattern[8] = new AnySymbol();
@@ -155,7 +155,7 @@ namespace LCRA {
 
             // Every rule rewrites to the single new symbol, so sides need only one extra bit over
             // the alphabet.
-            Symbol tsym = gamma.AddSymbol("_0");
+            Symbol tsym = gamma.AddSymbol("_0", 0);
             for (int i = 0; i < param; ++i) {
                 SymbolMatch[] pattern = new SymbolMatch[9];
 

@@ -89,6 +89,7 @@ namespace LCRA {
 
         void backgroundWorker_DoWork(object sender, DoWorkEventArgs e) {
             ((Action<BackgroundWorkerSupervisor>)e.Argument)(new BackgroundWorkerSupervisor(backgroundWorker, this));
+            e.Cancel = backgroundWorker.CancellationPending;
         }
 
         void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
@@ -102,7 +103,7 @@ namespace LCRA {
             }
             progressBar.Style = ProgressBarStyle.Blocks;
             progressBar.Value = 0;
-            statusLabel.Text = e.Cancelled || backgroundWorker.CancellationPending ? "Cancelled" : "Done";
+            statusLabel.Text = e.Cancelled ? "Cancelled" : "Done";
             ShowVariables();
             stepTrack.Maximum = Visualiser.Initialized ? Visualiser.Length : 0;
             stepTrack.Value = 0;

@@ -54,10 +54,16 @@ namespace LCRA {
         public void SetSatusAsync(int pc, string status) {
             BeginInvoke((Action)(() => {
                 statusLabel.Text = status;
-                // Without a time limit there is no percentage to show.
-                progressBar.Style = pc < 0 ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
-                progressBar.Value = Math.Max(0, Math.Min(100, pc));
+                ShowProgress(pc);
             }));
+        }
+
+        /// <summary>
+        /// pc is -1 when there is no percentage to show, as for a search without a time limit.
+        /// </summary>
+        void ShowProgress(int pc) {
+            progressBar.Style = pc < 0 ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
+            progressBar.Value = Math.Max(0, Math.Min(100, pc));
         }
 
         public void RemoveAllAutomataAsync() {
@@ -93,16 +99,14 @@ namespace LCRA {
         }
 
         void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
-            progressBar.Style = ProgressBarStyle.Blocks;
-            progressBar.Value = Math.Max(0, Math.Min(100, e.ProgressPercentage));
+            ShowProgress(e.ProgressPercentage);
         }
 
         void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (e.Error != null) {
                 Communication.Say("Error: " + e.Error.Message);
             }
-            progressBar.Style = ProgressBarStyle.Blocks;
-            progressBar.Value = 0;
+            ShowProgress(0);
             statusLabel.Text = e.Cancelled ? "Cancelled" : "Done";
             ShowVariables();
             stepTrack.Maximum = Visualiser.Initialized ? Visualiser.Length : 0;

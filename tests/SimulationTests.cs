@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -98,6 +99,25 @@ namespace LCRA.Tests {
                     Assert.EndsWith("picture ACCEPTED", Simulate(form, type, "Selected automaton only"));
                     Assert.NotNull(form.Visualiser.GetState(0));
                 }
+            }
+        }
+
+        [Fact]
+        public void SavedAutomatonLoadsBackAndOtherTextIsRefused() {
+            string path = Path.Combine(Path.GetTempPath(), "saved.txt"), other = Path.GetTempFileName();
+            using (var form = Window("", new[] { "A", "a0 b0", "* * * * a * * * * -> a0", "* [a,b] * * b * * * * -> b0" })) {
+                form.automataList.SelectedIndex = 0;
+                form.SaveAutomaton(path);
+                form.LoadAutomaton(path);
+                var loaded = (StringAutomaton)form.automataList.Items[1];
+                Assert.Equal("saved", loaded.id);
+                Assert.Equal("a0 b0", loaded.zeros);
+                Assert.Equal(new[] { "* * * | * a * | * * * -> a0", "* [a,b] * | * b * | * * * -> b0" },
+                    loaded.stringRules.ConvertAll(r => r.ToString()));
+                File.WriteAllText(other, "a a a\na b a\n");
+                form.LoadAutomaton(other);
+                Assert.Equal(2, form.automataList.Items.Count);
+                Assert.Contains("is not an automaton", form.log.Text);
             }
         }
 

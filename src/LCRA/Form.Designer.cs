@@ -50,6 +50,8 @@ namespace LCRA {
             this.automatonId = new TextBox();
             this.newAutomatonButton = new Button();
             this.removeAutomatonButton = new Button();
+            this.saveAutomatonButton = new Button();
+            this.loadAutomatonButton = new Button();
             this.rulesList = new ListBox();
             this.zerosText = new TextBox();
             this.ruleText = new TextBox();
@@ -160,16 +162,22 @@ namespace LCRA {
             // 
             // automataPage
             // 
-            this.automataList.SetBounds(8, 26, 160, 280);
+            this.automataList.SetBounds(8, 26, 160, 250);
             this.automataList.SelectedIndexChanged += this.automataList_SelectedIndexChanged;
-            this.automatonId.SetBounds(8, 312, 160, 21);
+            this.automatonId.SetBounds(8, 282, 160, 21);
             this.automatonId.Text = "A";
             this.newAutomatonButton.Text = "New";
-            this.newAutomatonButton.SetBounds(8, 338, 78, 26);
+            this.newAutomatonButton.SetBounds(8, 308, 78, 26);
             this.newAutomatonButton.Click += this.newAutomatonButton_Click;
             this.removeAutomatonButton.Text = "Remove";
-            this.removeAutomatonButton.SetBounds(90, 338, 78, 26);
+            this.removeAutomatonButton.SetBounds(90, 308, 78, 26);
             this.removeAutomatonButton.Click += this.removeAutomatonButton_Click;
+            this.saveAutomatonButton.Text = "Save...";
+            this.saveAutomatonButton.SetBounds(8, 338, 78, 26);
+            this.saveAutomatonButton.Click += this.saveAutomatonButton_Click;
+            this.loadAutomatonButton.Text = "Load...";
+            this.loadAutomatonButton.SetBounds(90, 338, 78, 26);
+            this.loadAutomatonButton.Click += this.loadAutomatonButton_Click;
             this.rulesList.SetBounds(180, 26, 330, 250);
             this.rulesList.HorizontalScrollbar = true;
             this.zerosText.SetBounds(230, 284, 280, 21);
@@ -200,6 +208,7 @@ namespace LCRA {
             this.stepLabel.SetBounds(520, 375, 210, 90);
             this.automataPage.Controls.AddRange(new Control[] {
                 NewLabel("Automata", 8, 5), this.automataList, this.automatonId, this.newAutomatonButton, this.removeAutomatonButton,
+                this.saveAutomatonButton, this.loadAutomatonButton,
                 NewLabel("Rules", 180, 5), this.rulesList, NewLabel("Zeros", 180, 284), this.zerosText,
                 this.ruleText, this.addRuleButton, this.removeRuleButton,
                 NewLabel("Simulation", 8, 370), this.typeCombo, this.operationCombo, this.verboseCheck, this.runButton,
@@ -277,6 +286,8 @@ namespace LCRA {
         internal TextBox automatonId;
         private Button newAutomatonButton;
         private Button removeAutomatonButton;
+        private Button saveAutomatonButton;
+        private Button loadAutomatonButton;
         private ListBox rulesList;
         internal TextBox zerosText;
         internal TextBox ruleText;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using LCRA;
 using CSP;
@@ -75,13 +77,24 @@ namespace LCRA {
         /// by ';'.
         /// </summary>
         public void LoadAutomatonAsync(string text, string id) {
+            BeginInvoke((Action)(() => AddAutomaton(text, id)));
+        }
+
+        /// <summary>
+        /// Refuses, with a message, text that does not start with "zeros:" or holds a rule that
+        /// StringRule.Parse refuses.
+        /// </summary>
+        void AddAutomaton(string text, string id) {
             var automaton = new StringAutomaton(id);
             string[] parts = text.Split(';');
-            automaton.zeros = parts[0].Trim().Substring("zeros:".Length).Trim();
-            foreach (var part in parts.Skip(1).Where(p => p.Trim().Length > 0)) {
-                automaton.stringRules.Add(StringRule.Parse(part));
+            var rules = parts.Skip(1).Where(p => p.Trim().Length > 0).Select(StringRule.Parse).ToList();
+            if (!parts[0].Trim().StartsWith("zeros:") || rules.Contains(null)) {
+                Communication.Say(id + " is not an automaton: it needs \"zeros: ...;\" and then rules, each ended by ';'.");
+                return;
             }
-            BeginInvoke((Action)(() => automataList.Items.Add(automaton)));
+            automaton.zeros = parts[0].Trim().Substring("zeros:".Length).Trim();
+            automaton.stringRules.AddRange(rules);
+            automataList.Items.Add(automaton);
         }
         #endregion
 
@@ -193,6 +206,48 @@ namespace LCRA {
 
         void removeAutomatonButton_Click(object sender, EventArgs e) {
             automataList.Items.Remove(SelectedAutomaton);
+        }
+
+        /// <summary>
+        /// Writes the selected automaton in the form that AbstractLearner.OutputRules writes.
+        /// </summary>
+        internal void SaveAutomaton(string path) {
+            if (SelectedAutomaton == null) {
+                Communication.Say("Select or create an automaton first.");
+                return;
+            }
+            var sb = new StringBuilder();
+            sb.AppendLine("zeros: " + SelectedAutomaton.zeros + ";");
+            foreach (var rule in SelectedAutomaton.stringRules) {
+                sb.AppendLine();
+                sb.AppendLine(rule.ToOutputString() + ";");
+            }
+            File.WriteAllText(path, sb.ToString());
+        }
+
+        internal void LoadAutomaton(string path) {
+            AddAutomaton(File.ReadAllText(path), Path.GetFileNameWithoutExtension(path));
+        }
+
+        void saveAutomatonButton_Click(object sender, EventArgs e) {
+            string path = SelectedAutomaton == null ? null : PickFile(new SaveFileDialog { FileName = SelectedAutomaton.id });
+            if (SelectedAutomaton == null || path != null) {
+                SaveAutomaton(path);
+            }
+        }
+
+        void loadAutomatonButton_Click(object sender, EventArgs e) {
+            string path = PickFile(new OpenFileDialog());
+            if (path != null) {
+                LoadAutomaton(path);
+            }
+        }
+
+        static string PickFile(FileDialog dialog) {
+            using (dialog) {
+                dialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+            }
         }
 
         void automataList_SelectedIndexChanged(object sender, EventArgs e) {

@@ -119,6 +119,8 @@ namespace LCRA.Tests {
                 Assert.Equal(2, form.automataList.Items.Count);
                 Assert.Contains("is not an automaton", form.log.Text);
             }
+            File.Delete(path);
+            File.Delete(other);
         }
 
         [Fact]

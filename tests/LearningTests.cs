@@ -121,6 +121,34 @@ namespace LCRA.Tests {
             }
         }
 
+        /// <summary>
+        /// With one rule, clearing even the first bit of the fresh order keeps the positives from
+        /// being accepted, so the branch keeps no prefix.
+        /// </summary>
+        class Slave : LearningSlave {
+            public Slave() : base(1) {
+                var parser = new InputParser();
+                var positive = Positive.Select(parser.ParsePicture).ToList();
+                var negative = Negative.Select(parser.ParsePicture).ToList();
+                WeightGenerator.SetWeights(parser.InputAlphabet, new System.Collections.Generic.List<RewritingRule>());
+                SetExamples(parser.InputAlphabet, positive, negative);
+                Acceptor = new LCRAPNAcceptor();
+                RuleGenerator = new CompleteRulesGenerator();
+                InitializeRules();
+            }
+
+            public int ScoreOfSearchedBranch() {
+                var branch = BitPermutation.Start(Dimension);
+                ExploreBranch(branch);
+                return branch.CSPSimplicity;
+            }
+        }
+
+        [Fact]
+        public void BranchWithNoAcceptedPrefixScoresLowest() {
+            Assert.Equal(int.MinValue, new Slave().ScoreOfSearchedBranch());
+        }
+
         [Fact]
         public void EmptyTrainingSetIsRefused() {
             using (var form = SimulationTests.Window("")) {

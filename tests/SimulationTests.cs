@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -54,8 +56,20 @@ namespace LCRA.Tests {
             }
         }
 
+        /// <summary>
+        /// Keeps the debug assertions that fail, which a Windows debug build would stop at.
+        /// </summary>
+        class FailedAsserts : TraceListener {
+            public List<string> Messages = new List<string>();
+            public override void Fail(string message, string detailMessage) { Messages.Add(message); }
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { }
+        }
+
         [Fact]
         public void AutomatonAcceptsItsLanguageOnlyInEachMode() {
+            var asserts = new FailedAsserts();
+            Trace.Listeners.Add(asserts);
             using (var form = Window("", OnlyA)) {
                 form.automataList.SelectedIndex = 0;
                 foreach (var type in form.typeCombo.Items) {
@@ -65,6 +79,8 @@ namespace LCRA.Tests {
                     Assert.EndsWith("picture REJECTED", Simulate(form, type, "Selected automaton only"));
                 }
             }
+            Trace.Listeners.Remove(asserts);
+            Assert.Empty(asserts.Messages);
         }
 
         [Fact]

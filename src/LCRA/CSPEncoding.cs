@@ -57,12 +57,7 @@ namespace LCRA {
         }
 
         protected PartialReduction CreateExtension(RewritingRule rule) {
-#if DEBUG
-            Debug.Assert(rule.Enabled);
-
-            Debug.Assert(rule.IsMatch(0, 0, result));
-#endif
-
+            // ExtendByRule offers every rule, so a disabled or non-matching one is the usual case.
             if (!rule.Enabled || !rule.IsMatch(0, 0, result)) {
                 return null;
             }

@@ -82,6 +82,7 @@ namespace LCRA
         public void AddStep(int x, int y, RewritingRule rule)
         {
             steps.Add(new ComputationStep(x, y, rule));
+            maxmu = Math.Max(maxmu, rule.Result.Weight);
         }
 
 
@@ -125,8 +126,8 @@ namespace LCRA
             if (step != 0)
                 graphics.FillRectangle(Brushes.LightBlue, cellw * steps[step - 1].X, cellw * steps[step - 1].Y, cellw, cellw);
 
-            // Needs every weight in 0..maxmu; a higher or negative weight is out of range for this
-            // array.
+            // Needs every weight in 0..maxmu; AddStep raises maxmu to each result's weight, and a
+            // negative weight is out of range for this array.
             Brush[] greybrushes = new Brush[maxmu+1];
 
             for (int i = 0; i <= maxmu; i++)
@@ -157,6 +158,8 @@ namespace LCRA
                 graphics.DrawLine(Pens.Black, 0, i * cellw, w * cellw, i * cellw);
             }
 
+            graphics.Dispose(); sf.Dispose(); f.Dispose();
+            foreach (var brush in greybrushes) brush.Dispose();
 
 
             return bitmappic;

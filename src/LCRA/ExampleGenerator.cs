@@ -316,7 +316,7 @@ namespace LCRA
                         sb[row * 2 * (width + 1) + 2 * (p[row2])] = 'b';
                         sb[row * 2 * (width + 1) + 2 * (p[row])] = 'a';
                         sb[row2 * 2 * (width + 1) + 2 * (p[row])] = 'b';
-                        sb[row * 2 * (width + 1) + 2 * (p[row2])] = 'a';
+                        sb[row2 * 2 * (width + 1) + 2 * (p[row2])] = 'a';
                         break;
                 }
                 //End
@@ -430,8 +430,7 @@ namespace LCRA
                 for (int j = 0; j < height; j++)
                     for (int i = 0; i < width; i++)
                         clauses[j, i] = r.Next(3);
-                // Tries every assignment; width must stay below 31 because the tests use int
-                // shifts.
+                // Tries every assignment; the tests shift a long, so width must stay below 63.
                 long asss = 1L << width;
                 bool sat = false;
                 for (long ass = 0; ass < asss; ass++)
@@ -441,8 +440,8 @@ namespace LCRA
                     {
                         bool serviceable = false;
                         for (int var = 0; var < width && !serviceable; var++)
-                            if ((clauses[clause, var] == TRUE && ((ass & (1 << var)) != 0)) ||
-                                (clauses[clause, var] == FALSE && ((ass & (1 << var)) == 0)))
+                            if ((clauses[clause, var] == TRUE && ((ass & (1L << var)) != 0)) ||
+                                (clauses[clause, var] == FALSE && ((ass & (1L << var)) == 0)))
                                 serviceable = true;
                         if (!serviceable)
                         {

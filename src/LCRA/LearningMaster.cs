@@ -142,10 +142,11 @@ namespace LCRA
                     if (allRejected)
                     {
                         RuleSet ruleset = author.GetTranslatedRules();
-                        testResult.AddObservation(this.TestAutomaton(ruleset));
-                        avgSuccessTime = RandomVariable.Merge(avgSuccessTime, author.successTime);
+                        double score = this.TestAutomaton(ruleset);
                         lock (mutex)
                         {
+                            testResult.AddObservation(score);
+                            avgSuccessTime = RandomVariable.Merge(avgSuccessTime, author.successTime);
                             OutputRules("inference" + ID, true, ruleset.ruleset, ruleset.gamma);
                             ID++;
                         }
@@ -352,6 +353,7 @@ namespace LCRA
         {
             
             successCount = 0;
+            rejected = 0;
             ID = 0;
             sup = supervisor;
             testResult = new RandomVariable();
@@ -418,9 +420,9 @@ namespace LCRA
                 alive = false;
                 for (int i = 0; i < threads.Length && !alive; i++)
                 {
-                    // The loop ends once no worker is in the Running state; a thread that is
-                    // sleeping or waiting is not counted.
-                    alive |= threads[i].ThreadState == System.Threading.ThreadState.Running;
+                    // The loop ends once every worker has ended; one that is sleeping or waiting
+                    // on the lock is still alive.
+                    alive |= threads[i].IsAlive;
                 }
 
             }

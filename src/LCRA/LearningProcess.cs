@@ -182,9 +182,8 @@ namespace LCRA {
                     string filename = id == null ? string.Format("inference{0}.txt", threadID) : 
                         string.Format("{0}_{1}.txt", threadID, id);
 
-                    var sw = new StreamWriter(filename);
-                    sw.Write(sb.ToString());
-                    sw.Close();
+                    using (var sw = new StreamWriter(filename))
+                        sw.Write(sb.ToString());
                 }
                 catch {
                     if (supervisor != null)

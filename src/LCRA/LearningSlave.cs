@@ -147,7 +147,8 @@ namespace LCRA {
             int rejected = CountNegativeRejected(out steps2);
             b.RejectedCount = rejected;
             b.CommitedEnd = committed;
-            b.CSPSimplicity = iamax - steps2;
+            // Held at Int32.MinValue when no prefix was accepted, so the subtraction cannot wrap.
+            b.CSPSimplicity = (int)Math.Max(Int32.MinValue, (long)iamax - steps2);
             return rejected == this.NegativeCount;
         }
 

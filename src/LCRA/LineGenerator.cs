@@ -57,8 +57,9 @@ namespace LCRA
                     pic[y2, x2] = 1 + dy;
                 }
             }
-            // A single drawn cell is cleared, so no segment of length one is left behind.
-            if (j == 1)
+            // A stop at the second cell leaves j at 2 and one drawn cell, which is cleared, so no
+            // segment of length one is left behind.
+            if (!works && !commitBad && j == 2)
             {
                 pic[y, x] = 0;
                 return true;

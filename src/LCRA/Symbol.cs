@@ -51,12 +51,13 @@ namespace LCRA
 		string name;
 
 		/// <summary>
-		/// This constructor drops the name, so ToString falls back to "_" plus the id.
+		/// The weight is left undefined.
 		/// </summary>
 		public Symbol(int id, string name)
 		{
 			this.id = id;
 			this.weight = UndefinedWeight;
+			this.name = name;
 		}
 
 		public Symbol(int id, int weight, string name,int row=-1,int col=-1)

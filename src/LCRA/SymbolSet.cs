@@ -76,17 +76,14 @@ namespace LCRA
         }
 
         /// <summary>
-        /// The hash depends on order and overflows unchecked, so two equal sets in different orders
-        /// can hash differently.
+        /// The hash is the sum of the symbols' hashes, so equal sets in different orders hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             int result = 0;
-            int mul = 1;
             foreach (var v in mys)
             {
-                result += mul * v.GetHashCode();
-                mul *= 314159;
+                result += v.GetHashCode();
             }
 
             return result;

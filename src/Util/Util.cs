@@ -21,18 +21,22 @@ namespace Util {
 
         public static IEnumerable<string> VariableList {
             get {
-                return Variables.Keys;
+                lock (Variables) {
+                    return new List<string>(Variables.Keys);
+                }
             }
         }
 
         /// <summary>
-        /// Unlike the numeric getters, this read takes no lock and does not store the default.
+        /// Unlike the numeric getters, this read does not store the default.
         /// </summary>
         public static string GetVariable(string name, string def = "NA") {
-            if (!Variables.ContainsKey(name)) {
-                return def;
+            lock (Variables) {
+                if (!Variables.ContainsKey(name)) {
+                    return def;
+                }
+                return Variables[name];
             }
-            return Variables[name];
         }
 
         /// <summary>
@@ -73,8 +77,10 @@ namespace Util {
 
         public static string ListVariables() {
             StringBuilder sb = new StringBuilder();
-            foreach (var pair in Variables) {
-                sb.AppendLine(string.Format("{0} = {1}", pair.Key, pair.Value));
+            lock (Variables) {
+                foreach (var pair in Variables) {
+                    sb.AppendLine(string.Format("{0} = {1}", pair.Key, pair.Value));
+                }
             }
             return sb.ToString().TrimEnd();
         }
@@ -172,9 +178,8 @@ namespace Util {
         /// </summary>
         public void WriteToFile(string filename) {
             try {
-                StreamWriter sw = new StreamWriter(filename);
-                sw.Write(this);
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(filename))
+                    sw.Write(this);
             }
             catch {
             }

@@ -20,32 +20,32 @@ namespace LCRA {
 
             var H = pic.GetLength(0);
             var W = pic.GetLength(1);
-            var outdatedStuff = new Queue<KeyValuePair<int, int>>();
+            var pending = new Queue<KeyValuePair<int, int>>();
 
             // Every cell starts as pending.
             for (int j = 0; j < pic.GetLength(0); j++) {
                 for (int i = 0; i < pic.GetLength(1); i++) {
-                    enq(outdatedStuff, i, j);
+                    enq(pending, i, j);
                 }
             }
 
-            while (outdatedStuff.Count > 0) {
-                var pos = outdatedStuff.Dequeue();
+            while (pending.Count > 0) {
+                var pos = pending.Dequeue();
                 foreach (var r in rules) {
                     var x = pos.Key;
                     var y = pos.Value;
                     // A successful rewrite re-queues the 3x3 block, which may include cells
                     // outside the picture; TryRewrite rejects those.
                     if (TryRewrite(pic, x, y, r, vis, true)) {
-                        enq(outdatedStuff, x-1, y-1);
-                        enq(outdatedStuff, x  , y-1);
-                        enq(outdatedStuff, x+1, y-1);
-                        enq(outdatedStuff, x-1, y  );
-                        enq(outdatedStuff, x  , y  );
-                        enq(outdatedStuff, x+1, y  );
-                        enq(outdatedStuff, x-1, y+1);
-                        enq(outdatedStuff, x  , y+1);
-                        enq(outdatedStuff, x+1, y+1);
+                        enq(pending, x-1, y-1);
+                        enq(pending, x  , y-1);
+                        enq(pending, x+1, y-1);
+                        enq(pending, x-1, y  );
+                        enq(pending, x  , y  );
+                        enq(pending, x+1, y  );
+                        enq(pending, x-1, y+1);
+                        enq(pending, x  , y+1);
+                        enq(pending, x+1, y+1);
                     }
                 }
             }

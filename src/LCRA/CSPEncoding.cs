@@ -63,17 +63,17 @@ namespace LCRA {
             }
 
 
-            PartialReduction neu = new PartialReduction(myy, myx, this, rule.Result, rule);
+            PartialReduction extension = new PartialReduction(myy, myx, this, rule.Result, rule);
 
             for (int i = 0; i < 8; ++i) {
                 IList<PartialReduction> possibleMatching = rule.GetNeighborCondition(i).SelectCompatible(compatibleNeighbors.GetNeighbor(i));
                 if (possibleMatching.Count == 0) {
                     return null;
                 }
-                neu.compatibleNeighbors.SetNeighbor(i, possibleMatching);
+                extension.compatibleNeighbors.SetNeighbor(i, possibleMatching);
             }
 
-            return neu;
+            return extension;
         }
 
         public IList<PartialReduction> GetCompatibleNeighbors(int dx, int dy) {

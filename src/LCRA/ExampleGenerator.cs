@@ -431,17 +431,17 @@ namespace LCRA
                     for (int i = 0; i < width; i++)
                         clauses[j, i] = r.Next(3);
                 // Tries every assignment; the tests shift a long, so width must stay below 63.
-                long asss = 1L << width;
+                long assignments = 1L << width;
                 bool sat = false;
-                for (long ass = 0; ass < asss; ass++)
+                for (long assignment = 0; assignment < assignments; assignment++)
                 {
                     bool satisfies = true;
                     for (int clause = 0; clause < height; clause++)
                     {
                         bool serviceable = false;
                         for (int var = 0; var < width && !serviceable; var++)
-                            if ((clauses[clause, var] == TRUE && ((ass & (1L << var)) != 0)) ||
-                                (clauses[clause, var] == FALSE && ((ass & (1L << var)) == 0)))
+                            if ((clauses[clause, var] == TRUE && ((assignment & (1L << var)) != 0)) ||
+                                (clauses[clause, var] == FALSE && ((assignment & (1L << var)) == 0)))
                                 serviceable = true;
                         if (!serviceable)
                         {

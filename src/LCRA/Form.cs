@@ -53,7 +53,7 @@ namespace LCRA {
             BeginInvoke((Action)(() => Communication.Say(msg)));
         }
 
-        public void SetSatusAsync(int pc, string status) {
+        public void SetStatusAsync(int pc, string status) {
             BeginInvoke((Action)(() => {
                 statusLabel.Text = status;
                 ShowProgress(pc);

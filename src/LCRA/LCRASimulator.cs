@@ -22,11 +22,11 @@ namespace LCRA
 
         ComputationVisualiser vis;
 
-        protected void Say(string wat)
+        protected void Say(string msg)
         {
             if (verbose && parent != null)
             {
-                parent.Say(wat);
+                parent.Say(msg);
             }
         }
 

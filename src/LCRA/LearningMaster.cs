@@ -383,12 +383,12 @@ namespace LCRA
             finished = false;
             for (int i = 0; i < procCount; i++)
             {
-                LearningSlave foreman = new LearningSlave(k, this, i);
-                foreman.SetExamples(this.sigma, this.positive, this.negative);
-                foreman.Acceptor = this.acceptor;
-                foreman.RuleGenerator = this.ruleGenerator;
-                jobs[i] = foreman;
-                threads[i] = new Thread(foreman.Run);
+                LearningSlave slave = new LearningSlave(k, this, i);
+                slave.SetExamples(this.sigma, this.positive, this.negative);
+                slave.Acceptor = this.acceptor;
+                slave.RuleGenerator = this.ruleGenerator;
+                jobs[i] = slave;
+                threads[i] = new Thread(slave.Run);
             }
             this.Say("Parameters: ");
             this.Say(Util.Communication.ListVariables());

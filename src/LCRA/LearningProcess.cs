@@ -272,11 +272,11 @@ namespace LCRA {
             return supervisor != null && supervisor.CancelRequested();
         }
 
-        protected void Say(string wat) {
+        protected void Say(string msg) {
             if (supervisor != null)
-                supervisor.Say(wat);
+                supervisor.Say(msg);
             else
-                Communication.Say(wat);
+                Communication.Say(msg);
         }
 
         protected void ReportProgress(int pc) {

@@ -121,10 +121,10 @@ namespace LCRA
             {
                 for (int x = 0; x < pic.GetLength(1); x++)
                 {
-                    bool curent = pic[y, x] != 0;
+                    bool current = pic[y, x] != 0;
                     bool h = this.GetPixel(pic, x - 1, y) != 0 || this.GetPixel(pic, x + 1, y) != 0;
                     bool v = this.GetPixel(pic, x, y - 1) != 0 || this.GetPixel(pic, x, y + 1) != 0;
-                    if (curent && h && v) return false;
+                    if (current && h && v) return false;
                 }
             }
             return true;

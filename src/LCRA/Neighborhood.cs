@@ -83,11 +83,11 @@ namespace LCRA {
         }
 
         public override bool Equals(object obj) {
-            Neighborhood<T> hap = obj as Neighborhood<T>;
+            Neighborhood<T> other = obj as Neighborhood<T>;
 
             // Every cell must be non-null, since At(i).Equals is called on each cell.
             for (int i = 0; i < 9; ++i) {
-                if (!At(i).Equals(hap.At(i))) {
+                if (!At(i).Equals(other.At(i))) {
                     return false;
                 }
             }

@@ -55,13 +55,13 @@ namespace LCRA
             // Four tables per rule (up, left, right, down) and labelfactor*param rules. Example: 2
             // symbols, param 3 give 24 chunks of 7 flags each.
             int chunkCount = 4 * param * labelfactor;
-            int boolCanLength = chunkCount * w;
-            bool[] boolCan = new bool[boolCanLength];
+            int bitmapSize = chunkCount * w;
+            bool[] bitmap = new bool[bitmapSize];
             Chunk[] chunks = new Chunk[chunkCount];
 
             var rules = new List<RewritingRule>();
-            int tablestar=0;
-            int chuncounter= -1;
+            int tableStart=0;
+            int chunkCounter= -1;
                     for (int i = 0; i < labelfactor; i++)
                 for (int q = 0; q < param; q++)
                 {
@@ -72,26 +72,26 @@ namespace LCRA
                     // carry tables.
                     ml[0] = ml[2] = ml[6] = ml[8] = new AnySymbol();
 
-                    // Every table reads its flags from the shared boolCan array, so later writes
+                    // Every table reads its flags from the shared bitmap array, so later writes
                     // to that array change what these rules accept.
-                    ml[1] = new SymbolTable(boolCan, tablestar, labelfactor + 1, boolCan, tablestar + labelfactor + 1, param + 1);
-                    chunks[++chuncounter] = new Chunk(tablestar, w);
-                    tablestar += w;
-                    ml[3] = new SymbolTable(boolCan, tablestar, labelfactor + 1, boolCan, tablestar + labelfactor + 1, param + 1);
-                    chunks[++chuncounter] = new Chunk(tablestar, w);
-                    tablestar += w;
-                    ml[5] = new SymbolTable(boolCan, tablestar, labelfactor + 1, boolCan, tablestar + labelfactor + 1, param + 1);
-                    chunks[++chuncounter] = new Chunk(tablestar, w);
-                    tablestar += w;
-                    ml[7] = new SymbolTable(boolCan, tablestar, labelfactor + 1, boolCan, tablestar + labelfactor + 1, param + 1);
-                    chunks[++chuncounter] = new Chunk(tablestar, w);
-                    tablestar += w;
+                    ml[1] = new SymbolTable(bitmap, tableStart, labelfactor + 1, bitmap, tableStart + labelfactor + 1, param + 1);
+                    chunks[++chunkCounter] = new Chunk(tableStart, w);
+                    tableStart += w;
+                    ml[3] = new SymbolTable(bitmap, tableStart, labelfactor + 1, bitmap, tableStart + labelfactor + 1, param + 1);
+                    chunks[++chunkCounter] = new Chunk(tableStart, w);
+                    tableStart += w;
+                    ml[5] = new SymbolTable(bitmap, tableStart, labelfactor + 1, bitmap, tableStart + labelfactor + 1, param + 1);
+                    chunks[++chunkCounter] = new Chunk(tableStart, w);
+                    tableStart += w;
+                    ml[7] = new SymbolTable(bitmap, tableStart, labelfactor + 1, bitmap, tableStart + labelfactor + 1, param + 1);
+                    chunks[++chunkCounter] = new Chunk(tableStart, w);
+                    tableStart += w;
                     // The centre must be the base symbol, and it is rewritten to its indexed form.
                     ml[4] = new OneSymbol(labels[i, 0]);
                     rules.Add(new RewritingRule(ml, sym));
                 }
 
-            return new MappedRules(boolCan, rules, sigmax, chunks);
+            return new MappedRules(bitmap, rules, sigmax, chunks);
         }
     }
 }

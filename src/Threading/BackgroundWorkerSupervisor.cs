@@ -49,7 +49,7 @@ namespace Threading
 
         public void SetStatus(int pc, string status)
         {
-            form.SetSatusAsync(pc,status);
+            form.SetStatusAsync(pc,status);
         }
     }
 }

@@ -157,12 +157,10 @@ namespace CSP
         /// <summary> Base method for choosing the next variable to consider </summary>
         protected Variable ChooseVariable()
         {
-            Variable res = null;
             // Hinted variables are always taken before the fewest-values heuristic.
             if (preferredVariables.Count > 0)                       //if we have better variable hints (remaining from backtracking)
             {
-                res = preferredVariables.Pop();                     //we choose a variable looking at it first
-                return res;
+                return preferredVariables.Pop();                    //we choose a variable looking at it first
             }
 
             // The lowest non-empty count list holds the most constrained variables; a variable
@@ -435,9 +433,8 @@ namespace CSP
             foreach (Value v in causedDisables)                         //re-enable anything which took that value's place
                 v.EnableInDepth(depth);
             causedDisables.Clear();                                     //disable previous value if there is one
-            List<Value> local_values = variable.values;
             if (lastUsed >= 0)
-                local_values[lastUsed].DisableInDepth(depth);
+                variable.values[lastUsed].DisableInDepth(depth);
 
             while (++lastUsed < variable.values.Count)                  //go over all values in the varible, starting from where we actually are
             {

@@ -29,7 +29,7 @@ namespace LCRA {
         /// An existing name returns the stored symbol without consuming an ID; otherwise IDs start
         /// at 1 and rise by one.
         /// </summary>
-        public Symbol AddSymbol(string name = null, int weight = -1) {
+        public Symbol AddSymbol(string name = null, int weight = Symbol.UndefinedWeight) {
             if (name != null && symbols.ContainsKey(name))
                 return symbols[name];
 

@@ -18,8 +18,6 @@ namespace LCRA {
                 
             var pic = picture.Clone() as Symbol[,];
 
-            var H = pic.GetLength(0);
-            var W = pic.GetLength(1);
             var pending = new Queue<KeyValuePair<int, int>>();
 
             // Every cell starts as pending.

@@ -85,7 +85,7 @@ namespace LCRA {
         }
 
         public void ExtendByRule(RewritingRule rule, Collector<PartialReduction> collectorOfOutdated) {
-            if (result.Weight != -1 && result.Weight <= rule.Result.Weight) {
+            if (result.Weight != Symbol.UndefinedWeight && result.Weight <= rule.Result.Weight) {
                 return;
             }
             if (Children.ContainsKey(rule)) {
@@ -171,11 +171,11 @@ namespace LCRA {
 
             int[] dx = { -1, 0, 1, -1, 1, -1, 0, 1 };
             int[] dy = { -1, -1, -1, 0, 0, 1, 1, 1 };
-            for (uint yy = 0; yy < height + 2; ++yy) {
-                for (uint xx = 0; xx < width + 2; ++xx) {
+            for (int yy = 0; yy < height + 2; ++yy) {
+                for (int xx = 0; xx < width + 2; ++xx) {
                     for (int i = 0; i < 8; ++i) {
-                        int neighborx = (int)xx + dx[i];
-                        int neighbory = (int)yy + dy[i];
+                        int neighborx = xx + dx[i];
+                        int neighbory = yy + dy[i];
                         if (neighborx >= 0 && neighbory >= 0 && neighborx < width + 2 && neighbory < height + 2) {
                             assignment[yy, xx].compatibleNeighbors.SetNeighbor(i, ListFrom(assignment[yy + dy[i], xx + dx[i]]));
                         }

@@ -77,9 +77,9 @@ namespace LCRA {
             if (x < 0 || x >= pic.GetLength(1) || y < 0 || y >= pic.GetLength(0))
                 return false;
 
-            // A rewrite must strictly lower the weight, which guarantees termination; weight -1
-            // cells may always be rewritten.
-            if (pic[y, x].Weight != -1 && r.Result.Weight >= pic[y, x].Weight)
+            // A rewrite must strictly lower the weight, which guarantees termination; cells of
+            // undefined weight may always be rewritten.
+            if (pic[y, x].Weight != Symbol.UndefinedWeight && r.Result.Weight >= pic[y, x].Weight)
                 return false;
 
             for (int kh = 0; kh < chN; kh++) {

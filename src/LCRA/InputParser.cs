@@ -42,14 +42,14 @@ namespace LCRA
 
         public Symbol StrToSym(string s)
         {
-            // Weight -1 leaves the weight undefined for WeightGenerator to fill in.
-            return alphabet.AddSymbol(s, -1);
+            // An undefined weight is left for WeightGenerator to fill in.
+            return alphabet.AddSymbol(s, Symbol.UndefinedWeight);
         }
 
 
         public Symbol CreateSymbol()
         {
-            return alphabet.AddSymbol(null, -1);
+            return alphabet.AddSymbol(null, Symbol.UndefinedWeight);
         }
 
 

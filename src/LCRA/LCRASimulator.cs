@@ -160,18 +160,12 @@ namespace LCRA
 
             }
 
-                        if (result)
+            if (result)
                 Say("*PICTURE ACCEPTED*");
             else
                 Say("*PICTURE REJECTED*");
 
-
-
-            if (result)
-                return true;
-
-
-            return false;
+            return result;
         }
 
 

@@ -322,8 +322,7 @@ namespace LCRA
                     {
                         // An empty queue yields null, which the worker takes as no more work.
                         if (TrainingData.Count == 0) return default(SampleSet);
-                        SampleSet ret = TrainingData.Dequeue();
-                        return ret;
+                        return TrainingData.Dequeue();
                     }
             }
             return new SampleSet();

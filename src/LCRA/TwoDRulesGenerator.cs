@@ -42,7 +42,7 @@ namespace LCRA
             for (int i = 0; i < labelfactor; i++)
                 for (int q = 0; q < param; q++)
                 {
-                    var ns = sigmax.AddSymbol(labels[i, 0].Name + q, -1);
+                    var ns = sigmax.AddSymbol(labels[i, 0].Name + q, Symbol.UndefinedWeight);
                     ns.Row = i + 1;
                     ns.Col = q + 1;
                     ns.Weight = 0;

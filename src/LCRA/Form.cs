@@ -342,7 +342,7 @@ namespace LCRA {
         #region Learning
         void ShowVariables() {
             variablesList.Items.Clear();
-            foreach (var name in Communication.VariableList.ToList()) {
+            foreach (var name in Communication.VariableList) {
                 variablesList.Items.Add(name + " = " + Communication.GetVariable(name));
             }
         }
